@@ -1,4 +1,7 @@
 using System;
+using QRAndBarcode.Extensions;
+
+namespace QRAndBarcode;
 
 /// <summary>
 /// This partial class used for save / load the App settings from xml file.
@@ -32,5 +35,15 @@ public static partial class Settings
         set {
             Set(@"SelectedColorIndex", value.ToString());
         }
+    }
+
+    private static string Get(string key)
+    {
+        return AppConfig.GetSetting(key);
+    }
+
+    private static void Set(string key, string value)
+    {
+        AppConfig.SetSetting(key, value);
     }
 }

@@ -7,15 +7,8 @@ namespace QRAndBarcode
     /// Values shared across the pages during one run; MainWindow loads them on start and saves them
     /// on close.
     /// </summary>
-    public static class Settings
+    public static partial class Settings
     {
-        #region Theme
-
-        public static int SelectedThemeIndex { get; set; }
-        public static int SelectedColorIndex { get; set; }
-
-        #endregion
-
         #region Creator
 
         public static int CreatorSelectedActionIndex { get; set; }

@@ -16,32 +16,5 @@ namespace QRAndBarcode.UserControls
     /// </summary>
     public partial class DecoderPageView : System.Windows.Controls.UserControl
     {
-        /// <summary>
-        /// The view model takes the window so it can set Topmost, and the dock panel so it can host
-        /// the camera player.
-        /// </summary>
-        public DecoderPageView(Window win)
-        {
-            InitializeComponent();
-            DataContext = new DecoderPageViewModel(win, this.MainDockPanel);
-        }
-
-        /// <summary>
-        /// Called from the main window's Closing handler; it stops the camera and timers and
-        /// releases them.
-        /// </summary>
-        public void Dispose()
-        {
-            ((DecoderPageViewModel)DataContext).Dispose();
-        }
-
-        /// <summary>
-        /// Called when Windows reports a device change, so the camera list and Start button state
-        /// refresh.
-        /// </summary>
-        public void UpdateDeviceList()
-        {
-            (DataContext as QrAndBarCode.Decoder.DecoderPageViewModel).UpdateDevices();
-        }
     }
 }
