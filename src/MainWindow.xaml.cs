@@ -27,8 +27,7 @@ public partial class MainWindow : Window
     public MainWindow()
     {
         System.Windows.Forms.Application.EnableVisualStyles();
-        // Settings are read on a separate thread, so they may not all be loaded when the pages
-        // read them.
+        // Settings are read before the pages, which read them as they are built.
         ReadConfig();
         InitializeComponent();
         
@@ -46,8 +45,8 @@ public partial class MainWindow : Window
 
     private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
     {
-        // A device change before the window has loaded finds the page list still null.
-        if (msg.Equals(WM_DEVICECHANGE))
+        // A device change before the window has loaded finds no pages, and is ignored.
+        if (msg.Equals(WM_DEVICECHANGE) && _pageList != null)
         {        
             (_pageList.Where(page => page is DecoderPageView).FirstOrDefault() as DecoderPageView).UpdateDeviceList();
         }
@@ -107,7 +106,6 @@ public partial class MainWindow : Window
 
     private void ReadConfig()
     {
-        new Thread(() => {
             #region Creator
 
             Settings.CreatorSelectedActionIndex = AppConfig.GetSetting("CreatorSelectedActionIndex", 0);
@@ -122,8 +120,8 @@ public partial class MainWindow : Window
 
             Settings.DecoderSelectedActionIndex = AppConfig.GetSetting("DecoderSelectedActionIndex", 0);
 
-            // No default is given for the end-of-line key here.
-            Settings.DecoderEndOfLineCharacter = AppConfig.GetSetting("DecoderEndOfLineCharacter");
+            // The end-of-line key defaults to "None", the first of EndOfLineCharacters.
+            Settings.DecoderEndOfLineCharacter = AppConfig.GetSetting("DecoderEndOfLineCharacter") ?? "None";
 
             Settings.DecoderTopMost = AppConfig.GetSetting("DecoderTopMost", true);
             Settings.DecoderOnlyBarcode = AppConfig.GetSetting("DecoderOnlyBarcode", false);
@@ -135,7 +133,6 @@ public partial class MainWindow : Window
             Settings.DecoderDelay = AppConfig.GetSetting("DecoderDelay", 1500);
 
             #endregion
-        }).Start();
     }
 
     private void WriteConfig()

@@ -262,13 +262,14 @@ namespace QRAndBarcode.Creator
 
             try
             {
-                // Text the format cannot encode, such as letters for a numeric-only format, raises
-                // ArgumentException, which is collected rather than shown right away.
+                // Text the format cannot encode, such as letters for a numeric-only format, and text
+                // that is no valid file name fail here; the error is collected rather than shown
+                // right away, and a batch goes on with its next line.
                 var img = barcodeWriter.Write(textToEncode);
                 ProcessAction(img, path, _textToEncode);
                 ImgSource = img.ToBitmapImage();
             }
-            catch (ArgumentException argError)
+            catch (Exception argError) when (!(argError is ThreadAbortException))
             {
                 _errors.Add(string.Join(Environment.NewLine, _textToEncode, argError.Message));
             }
@@ -405,11 +406,10 @@ namespace QRAndBarcode.Creator
 
         private void SaveImageFromClipboardList()
         {
-            // Only the platform newline splits lines, and blank lines are dropped. Split never
-            // returns null, so the else branch is never taken.
+            // Only the platform newline splits lines, and blank lines are dropped.
             var lines = System.Windows.Clipboard.GetText().Split(new string[] { System.Environment.NewLine },
                                                                      StringSplitOptions.RemoveEmptyEntries);
-            if (lines != null)
+            if (lines.Length > 0)
             {
                 FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog
                 {

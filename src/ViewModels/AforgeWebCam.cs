@@ -196,10 +196,12 @@ namespace QRAndBarcode.ViewModels
             VideoSourcePlayer.Stop();
 
             // SignalToStop then WaitForStop blocks until the capture thread has ended; Stop
-            // afterwards is the forced stop.
-            FinalVideo.SignalToStop();
-            FinalVideo.WaitForStop();
-            FinalVideo.Stop();
+            // afterwards is the forced stop. With no camera there is nothing to stop.
+            if (FinalVideo != null) {
+                FinalVideo.SignalToStop();
+                FinalVideo.WaitForStop();
+                FinalVideo.Stop();
+            }
             return true;
         }
 
@@ -271,7 +273,6 @@ namespace QRAndBarcode.ViewModels
         /// <param name="disp"></param>
         private void Dispose(bool disp)
         {
-            // Stop dereferences FinalVideo, so Dispose throws if no device was ever found.
             Stop();
             _overlayImage.Dispose();
             VideoSourcePlayer.Dispose();
