@@ -15,6 +15,7 @@ namespace QRAndBarcode.Tests
             {
                 using (var g = Graphics.FromImage(image))
                 {
+                    g.Clear(Color.White);
                     g.FillRectangle(Brushes.Red, 0, 0, 5, 5);
                 }
                 using (var g = Graphics.FromImage(overlay))
@@ -28,7 +29,7 @@ namespace QRAndBarcode.Tests
                     Assert.Equal(new Size(20, 20), upright.Size);
                     Assert.Equal(Color.Red.ToArgb(), upright.GetPixel(3, 3).ToArgb());
                     Assert.Equal(Color.Red.ToArgb(), turned.GetPixel(16, 16).ToArgb());
-                    Assert.Equal(0, turned.GetPixel(3, 3).A);
+                    Assert.Equal(Color.White.ToArgb(), turned.GetPixel(3, 3).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), upright.GetPixel(16, 3).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), turned.GetPixel(16, 3).ToArgb());
                 }
