@@ -229,8 +229,13 @@ namespace QRAndBarcode.ViewModels
             if (!_frameRate.Equals(0) || _rotateX) {
                 if (!_frameRate.Equals(0)) {
                     // A clone is kept for decoding because the image passed by ref is replaced by
-                    // the overlaid copy below.
+                    // the overlaid copy below. The clone it replaces is released, under its lock
+                    // so that no decoder is cloning it then.
+                    var lastFrame = _frame;
                     _frame = ((Bitmap)image.Clone());
+                    if (lastFrame != null)
+                        lock (lastFrame)
+                            lastFrame.Dispose();
                     image = ImageExt.GenerateOverlayBitmap(image, _overlayImage, image.Size, _decodedResult, false, _rotateX);
                 } else {
                     // With rate 0 only the rotation is applied; no viewfinder and no decode marker

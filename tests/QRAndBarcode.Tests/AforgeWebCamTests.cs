@@ -43,11 +43,14 @@ namespace QRAndBarcode.Tests
                 Assert.Equal(new[] { new Size(200, 200) }, camera.Resolutions);
 
                 camera.Start(0, 0, 5, false);
-                var frame = WaitForFrame(camera);
+                var first = WaitForFrame(camera);
+                var frame = WaitForFrame(camera, first);
                 camera.Stop();
 
                 Assert.NotNull(frame);
-                Assert.Equal("camera text", new BarcodeReader().Decode(frame).Text);
+                // The frame that a newer one replaced is released.
+                Assert.Throws<ArgumentException>(() => first.Width);
+                Assert.Equal("camera text", new BarcodeReader().Decode(camera.Frame).Text);
             }
         }
 
@@ -71,9 +74,9 @@ namespace QRAndBarcode.Tests
             camera.Dispose();
         }
 
-        private static Bitmap WaitForFrame(AforgeWebCam camera)
+        private static Bitmap WaitForFrame(AforgeWebCam camera, Bitmap previous = null)
         {
-            for (int i = 0; i < 30 && camera.Frame == null; i++)
+            for (int i = 0; i < 30 && camera.Frame == previous; i++)
             {
                 Thread.Sleep(100);
             }
