@@ -32,6 +32,10 @@ namespace QrAndBarCode.Decoder
         private Thread _decoderThread;
         private System.Timers.Timer _decoderTimer;
         private System.Timers.Timer _delayTimer;
+        /// <summary>
+        /// Set by Play and cleared by Stop; the decode threads restart the timers only while set.
+        /// </summary>
+        private volatile bool _playing;
 
 
         private Visibility _cameraVisibility = Visibility.Hidden;
@@ -364,6 +368,7 @@ namespace QrAndBarCode.Decoder
 
         public void Play()
         {
+            _playing = true;
             SettingsVisibility = Visibility.Hidden;
             CameraVisibility = Visibility.Visible;
 
@@ -379,8 +384,8 @@ namespace QrAndBarCode.Decoder
                 _decoderTimer.AutoReset = true;
 
                 // The pause after a successful read, so one code held in front of the camera is
-                // not acted on many times.
-                _delayTimer.Interval = _delayTime;
+                // not acted on many times. The timer takes no zero, so a zero delay waits 1 ms.
+                _delayTimer.Interval = Math.Max(1, _delayTime);
                 _delayTimer.AutoReset = true;
 
                 _decoderTimer.Start();
@@ -389,6 +394,7 @@ namespace QrAndBarCode.Decoder
 
         public void Stop()
         {
+            _playing = false;
             if (_decoderThread != null && _decoderThread.IsAlive)
             {
                 _decoderThread.Abort();
@@ -452,8 +458,11 @@ namespace QrAndBarCode.Decoder
             try
             {
                 // The frame is cloned so the camera can keep writing its own bitmap during
-                // decoding; a missing frame gives null and a miss.
-                bmp = (Bitmap)_cameraControl.Frame.Clone();
+                // decoding; a missing frame gives null and a miss. The camera releases a frame
+                // it replaces under the same lock.
+                var frame = _cameraControl.Frame;
+                lock (frame)
+                    bmp = (Bitmap)frame.Clone();
             }
             catch (Exception)
             {
@@ -488,9 +497,10 @@ namespace QrAndBarCode.Decoder
                 }
                 else
                 {
-                    
+                    bmp?.Dispose();
                     // With no result the next frame is tried after one more decode interval.
-                    _decoderTimer.Start();
+                    if (_playing)
+                        _decoderTimer.Start();
                 }
              });
 
@@ -501,7 +511,8 @@ namespace QrAndBarCode.Decoder
         {
             // The delay runs once per result; the decode timer takes over again.
             _delayTimer.Stop();
-            _decoderTimer.Start();
+            if (_playing)
+                _decoderTimer.Start();
         }
 
         private static string EscapeSendKeys(string text)
@@ -539,10 +550,12 @@ namespace QrAndBarCode.Decoder
                     System.Windows.Forms.SendKeys.SendWait("^v");
                 }
 
+                bmp.Dispose();
                 AudioExt.PlayAudio("QRAndBarcode.Extensions.Audio.beep.wav");
                 // Decoding resumes only after the beep and the delay, and only once the action has
-                // finished.
-                _delayTimer.Start();
+                // finished, while the camera plays.
+                if (_playing)
+                    _delayTimer.Start();
             });
 
             ResultThread.SetApartmentState(ApartmentState.STA);
