@@ -234,7 +234,11 @@ namespace QRAndBarcode.Creator
             if (th != null)
             {
             if (th.IsAlive)
+            {
                 th.Abort();
+                // Waits for the thread to end, so the caller reads its errors alone.
+                th.Join();
+            }
             }
             ButtonText = "Start";
             ProgressValue = 0;
@@ -265,9 +269,11 @@ namespace QRAndBarcode.Creator
                 // Text the format cannot encode, such as letters for a numeric-only format, and text
                 // that is no valid file name fail here; the error is collected rather than shown
                 // right away, and a batch goes on with its next line.
-                var img = barcodeWriter.Write(textToEncode);
-                ProcessAction(img, path, _textToEncode);
-                ImgSource = img.ToBitmapImage();
+                using (var img = barcodeWriter.Write(textToEncode))
+                {
+                    ProcessAction(img, path, _textToEncode);
+                    ImgSource = img.ToBitmapImage();
+                }
             }
             catch (Exception argError) when (!(argError is ThreadAbortException))
             {
@@ -308,7 +314,7 @@ namespace QRAndBarcode.Creator
                         // allowed in paths makes Path.Combine or FileInfo throw.
                         FileInfo fi = new FileInfo(Path.Combine(path, fileName + ".png"));
 
-                        if ((fi.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                        if (!fi.Exists || (fi.Attributes & FileAttributes.ReadOnly) != FileAttributes.ReadOnly)
                         {
                             bmp.Save(Path.Combine(path, fileName + ".png"), System.Drawing.Imaging.ImageFormat.Png);
                         }
@@ -318,7 +324,7 @@ namespace QRAndBarcode.Creator
                     {
                         FileInfo fi = new FileInfo(Path.Combine(path, fileName + ".png"));
 
-                        if ((fi.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                        if (!fi.Exists || (fi.Attributes & FileAttributes.ReadOnly) != FileAttributes.ReadOnly)
                         {
                             bmp.Save(Path.Combine(path, fileName + ".png"), System.Drawing.Imaging.ImageFormat.Png);
                         }
