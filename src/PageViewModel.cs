@@ -135,9 +135,11 @@ namespace QRAndBarcode
 
             // Each icon is a PNG embedded in the "Extensions" assembly; the name is the given path
             // plus ".png".
-            var bmp = new System.Drawing.Bitmap(System.Reflection.Assembly.Load("Extensions").GetManifestResourceStream(img + ".png"), true);
-
-            _mainWindow.Icon = bmp.GenerateOverlayBitmap(null, new System.Drawing.Size(32, 32), null, true, false).ToBitmapImage();
+            using (var bmp = new System.Drawing.Bitmap(System.Reflection.Assembly.Load("Extensions").GetManifestResourceStream(img + ".png"), true))
+            using (var icon = bmp.GenerateOverlayBitmap(null, new System.Drawing.Size(32, 32), null, true, false))
+            {
+                _mainWindow.Icon = icon.ToBitmapImage();
+            }
         }
     }
 }
