@@ -45,9 +45,9 @@ namespace QrAndBarCode.Decoder
         //Settings
         private string _endOfLineCharacter = Settings.DecoderEndOfLineCharacter;
         /// <summary>
-        /// Index 4 is the action that types the text, the only one that uses an end-of-line key.
+        /// Typing the text is the only action that uses an end-of-line key.
         /// </summary>
-        private bool _endOfLineCharactersEnabled = Settings.DecoderSelectedActionIndex.Equals(4);
+        private bool _endOfLineCharactersEnabled = Settings.DecoderSelectedActionIndex.Equals((int)DecoderActions.SendTextToActiveWindow);
 
         //Main Window
         private Window _mainWindow;
@@ -250,9 +250,8 @@ namespace QrAndBarCode.Decoder
             {
                 _selectedActionIndex = value;
                 Settings.DecoderSelectedActionIndex = value;
-                // Keep this in step with the index checks in ResultHandler; 4 is the typing
-                // action.
-                if (value.Equals(4))
+                // Keep this in step with the action checks in ResultHandler.
+                if (value.Equals((int)DecoderActions.SendTextToActiveWindow))
                 {
                     EndOfLineCharactersEnabled = true;
                 }
@@ -528,24 +527,24 @@ namespace QrAndBarCode.Decoder
             // setting below.
             Thread ResultThread = new Thread(() =>
             {                
-                if (_selectedActionIndex.Equals(4))
+                if (_selectedActionIndex.Equals((int)DecoderActions.SendTextToActiveWindow))
                 {
                     // The end-of-line name is sent as a SendKeys key in braces, such as {ENTER};
                     // "None" adds nothing.
                     System.Windows.Forms.SendKeys.SendWait(EscapeSendKeys(result.Text) + (_endOfLineCharacter.Equals("None") ? "" : "{" + _endOfLineCharacter.ToUpper() + "}"));
                 }
-                else if (_selectedActionIndex.Equals(1))
+                else if (_selectedActionIndex.Equals((int)DecoderActions.CopyTextToClipboard))
                 {
                     Clipboard.SetText(result.Text);
                 }
-                else if (_selectedActionIndex.Equals(2))
+                else if (_selectedActionIndex.Equals((int)DecoderActions.CopyImageToClipboard))
                 {
                     Clipboard.SetImage(bmp.ConvertBitmap(false));
                 }
-                else if (_selectedActionIndex.Equals(3))
+                else if (_selectedActionIndex.Equals((int)DecoderActions.SendImageToActiveWindow))
                 {
-                    // Index 3 puts the image on the clipboard and then pastes it into the active
-                    // window with Ctrl+V.
+                    // The image goes on the clipboard and is then pasted into the active window
+                    // with Ctrl+V.
                     Clipboard.SetImage(bmp.ConvertBitmap(false));
                     System.Windows.Forms.SendKeys.SendWait("^v");
                 }
