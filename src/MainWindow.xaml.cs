@@ -97,7 +97,7 @@ public partial class MainWindow : Window
 
         PageContent = new PageViewModel<UserControl>(this, _pageList);
         Body.DataContext = PageContent;
-        ChangeSceenTo = 0;
+        ChangeSceenTo = (int)Pages.WelcomePage;
     }
 
     #endregion

@@ -92,16 +92,16 @@ namespace QRAndBarcode
             // donate.
             switch (_pageList.IndexOf(_pageContent as UserControl))
             {
-                case 0:
+                case (int)Pages.WelcomePage:
                     ChangeMainState(content, "Welcome", "QR and Barcode Wizard", "QRAndBarcode.Extensions.Images.BarQrWizard", 640, 320);
                     break;
-                case 1:
+                case (int)Pages.CreatorPage:
                     ChangeMainState(content, "Creator", "Ready", "QRAndBarcode.Extensions.Images.BarQrCreator");
                     break;
-                case 2:
+                case (int)Pages.DecoderPage:
                     ChangeMainState(content, "Decoder", "Ready", "QRAndBarcode.Extensions.Images.BarQrDecoder",384,308);
                     break;
-                case 3:
+                case (int)Pages.DonatePage:
                     ChangeMainState(content, "Donate", "Thank you", "QRAndBarcode.Extensions.Images.Info");
                     break;
                 default:

@@ -34,7 +34,7 @@ namespace QRAndBarcode.UserControls
             _creatorPageViewModel.StopThread();
             // The main window is reached by reflection; it must expose a settable "ChangeSceenTo"
             // property, and 0 is the start screen.
-            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, 0);
+            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, (int)Pages.WelcomePage);
         }
 
         private void Action_Click(object sender, RoutedEventArgs e)

@@ -40,7 +40,7 @@ namespace QRAndBarcode.UserControls
 
         private void Back_Click(object sender, RoutedEventArgs e)
         {
-            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, 0);
+            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, (int)Pages.WelcomePage);
         }
 
         private void decoderRate_IsKeyboardFocusedChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -45,7 +45,7 @@ namespace QRAndBarcode.UserControls
         {
             // Index 0 returns to the start screen through the main window's "ChangeSceenTo"
             // property.
-            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, 0);
+            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, (int)Pages.WelcomePage);
         }
 
         internal void Dispose()

@@ -24,17 +24,17 @@ namespace QRAndBarcode.UserControls
         {
             // Screen indices: 1 is the maker, 2 the webcam reader, 3 the about page; they must
             // match the main window's "ChangeSceenTo" mapping.
-            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, 1);
+            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, (int)Pages.CreatorPage);
         }
 
         private void btnDecoder_Click(object sender, RoutedEventArgs e)
         {
-            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, 2);
+            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, (int)Pages.DecoderPage);
         }
 
         private void btnAbout_Click(object sender, RoutedEventArgs e)
         {
-            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, 3);
+            _mainWindow.GetType().GetProperty("ChangeSceenTo").SetValue(_mainWindow, (int)Pages.DonatePage);
         }
 
         internal void Dispose()
