@@ -117,7 +117,7 @@ namespace QRAndBarcode
             // pages are never topmost.
             if (content is DecoderPageView)
             {                
-                isDecoderActive = !isDecoderActive;
+                isDecoderActive = true;
                 _mainWindow.Topmost = ((DecoderPageViewModel)(content as DecoderPageView).DataContext).TopMost;
                 ((DecoderPageViewModel)(content as DecoderPageView).DataContext).UpdateDevices();
             }

@@ -63,7 +63,7 @@ namespace QRAndBarcode.Creator
                 // From Input Field To File". Letters right after an underscore are left unspaced.
                 return Enum
                         .GetNames(typeof(CreatorActions))
-                        .Select(x => Regex.Replace(x.ToString(), "(?<!_)([A-Z])", " $1"))
+                        .Select(x => Regex.Replace(x, "(?<!_)([A-Z])", " $1"))
                         .ToList()
                         ;
             }
@@ -251,7 +251,6 @@ namespace QRAndBarcode.Creator
         private void Encode(string path = "")
         {
             ImgSource = null;
-            var textToEncode = _textToEncode;
             var barcodeWriter = new BarcodeWriter();
             // The format index is mapped through the enum names, so the index must be within
             // AvailableEncoders; otherwise the list lookup throws outside the try.
@@ -269,7 +268,7 @@ namespace QRAndBarcode.Creator
                 // Text the format cannot encode, such as letters for a numeric-only format, and text
                 // that is no valid file name fail here; the error is collected rather than shown
                 // right away, and a batch goes on with its next line.
-                using (var img = barcodeWriter.Write(textToEncode))
+                using (var img = barcodeWriter.Write(_textToEncode))
                 {
                     ProcessAction(img, path, _textToEncode);
                     ImgSource = img.ToBitmapImage();
@@ -339,8 +338,7 @@ namespace QRAndBarcode.Creator
         /// </summary>
         private void ProcessFromList(string[] lines, string path)
         {
-            System.Windows.UIElement elem = _mainWindow;
-            elem.Refresh();
+            _mainWindow.Refresh();
             ButtonText = "Cancel";
             // i is captured by the thread delegate and counts lines done for the progress bar,
             // e.g. 3 of 4 lines gives 75.

@@ -104,7 +104,7 @@ namespace QrAndBarCode.Decoder
             {
                 // Inserts a space before each capital not preceded by an underscore, so
                 // "CopyToClipboard" is shown as "Copy To Clipboard".
-                return Enum.GetNames(typeof(DecoderActions)).Select(x => Regex.Replace(x.ToString(), @"(?<!_)([A-Z])", @" $1")).ToList();
+                return Enum.GetNames(typeof(DecoderActions)).Select(x => Regex.Replace(x, @"(?<!_)([A-Z])", @" $1")).ToList();
             }
         }
 
@@ -166,7 +166,7 @@ namespace QrAndBarCode.Decoder
         {
             get
             {
-                return Enum.GetNames(typeof(EndOfLineCharacters)).Select(x => x.ToString()).ToList();
+                return Enum.GetNames(typeof(EndOfLineCharacters)).ToList();
             }
         }
 
@@ -319,7 +319,7 @@ namespace QrAndBarCode.Decoder
             get
             {
                 // Starting is offered only while at least one camera is listed.
-                return Devices.Count > 0 ? true : false;
+                return Devices.Count > 0;
             }
         }
 

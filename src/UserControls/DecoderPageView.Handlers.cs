@@ -72,11 +72,9 @@ namespace QRAndBarcode.UserControls
         private void Fix_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             /* Character number validation - Start */
-            int result = int.MinValue;
-
             // Each typed chunk must parse as an integer, so letters are blocked; pasted text does
             // not pass through this check.
-            if (!int.TryParse(e.Text, out result)) {
+            if (!int.TryParse(e.Text, out _)) {
                 e.Handled = true;
             }
 
@@ -90,11 +88,9 @@ namespace QRAndBarcode.UserControls
 
         private void TextBoxFixer(TextBox tb, int min, int max)
         {
-            int result = int.MaxValue;
-
             // Invalid input is replaced by the minimum, not the nearest bound: 20000 becomes 300,
             // not 10000.
-            if (!int.TryParse(tb.Text, out result) || result > max || result < min) {
+            if (!int.TryParse(tb.Text, out int result) || result > max || result < min) {
                 tb.Text = min.ToString();
             }
         }
