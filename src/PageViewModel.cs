@@ -45,7 +45,7 @@ namespace QRAndBarcode
             }
         }
 
-        private void Animate(ContentType screenContent, ContentType val, bool direction)
+        private void Animate(ContentType screenContent, ContentType val, bool fadeIn)
         {
             // With no current page, as at start-up, the new page is shown at once and only fades
             // in.
@@ -54,11 +54,11 @@ namespace QRAndBarcode
                 // Every page must contain a Grid named "TheObject"; it is the element that fades.
                 var parent = (screenContent as UserControl).FindName("TheObject") as Grid;
                 var anim = new DoubleAnimation();
-                anim.From = direction ? 0 : 1;
-                anim.To = direction ? 1 : 0;
+                anim.From = fadeIn ? 0 : 1;
+                anim.To = fadeIn ? 1 : 0;
                 anim.SpeedRatio = 4;
 
-                if (direction)
+                if (fadeIn)
                 {
                     ChangeMainState(screenContent);
                 }

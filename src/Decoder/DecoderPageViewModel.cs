@@ -87,7 +87,7 @@ namespace QrAndBarCode.Decoder
 
             // Left click opens the camera property page; any other button stops the camera and
             // shows the settings again.
-            _cameraControl.VideoSourcePlayer.MouseClick += new System.Windows.Forms.MouseEventHandler(CameraControl_MouseDown);
+            _cameraControl.VideoSourcePlayer.MouseClick += new System.Windows.Forms.MouseEventHandler(CameraControl_MouseClick);
             _decoderTimer.Elapsed += new ElapsedEventHandler(Decode);
             _delayTimer.Elapsed += new ElapsedEventHandler(Delay);
 
@@ -431,7 +431,7 @@ namespace QrAndBarCode.Decoder
 
         #region Event Handlers
 
-        private void CameraControl_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+        private void CameraControl_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             if (e.Button.Equals(System.Windows.Forms.MouseButtons.Left))
             {
